@@ -54,9 +54,15 @@ namespace com.lanritro.nirvana.nAdminAPI.apps
             ConsoleKeyInfo key = Console.ReadKey(!showPassword);
             while (key.Key != ConsoleKey.Enter)
             {
-                // Every key except Enter is appended as typed, including Backspace, so no key
-                // edits what was already entered.
-                result.AppendChar(key.KeyChar);
+                // Backspace removes the last key entered; every other key is appended as typed.
+                if (key.Key != ConsoleKey.Backspace)
+                {
+                    result.AppendChar(key.KeyChar);
+                }
+                else if (result.Length > 0)
+                {
+                    result.RemoveAt(result.Length - 1);
+                }
                 key = Console.ReadKey(!showPassword);
             }
             return result;
@@ -74,9 +80,8 @@ namespace com.lanritro.nirvana.nAdminAPI.apps
             nSASLMechanism[] prefs = new nSASLMechanism[mechs.Length];
             for (int i = 0; i < mechs.Length; i++)
             {
-                // Matching ignores case, but entries are not trimmed, so "plain, cram-md5" throws
-                // on " cram-md5".
-                switch (mechs[i].ToLower())
+                // Matching ignores case and the spaces around each entry.
+                switch (mechs[i].Trim().ToLower())
                 {
                     case "plain":
                         prefs[i] = nSASLMechanism.PLAIN;

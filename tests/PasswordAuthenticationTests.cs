@@ -27,6 +27,7 @@ public class PasswordAuthenticationTests
         Assert.Contains("Session and realm node initialised. Press <Enter> to close", program);
         Assert.Contains("Exiting the application", program);
         Assert.Contains("admin signed in with CRAM_MD5", realm);
+        Assert.Contains("admin signed in with CRAM_MD5", run("'cram-md5, plain'", "secrx\bet\r\r").realm);
     }
 
     [Fact]
